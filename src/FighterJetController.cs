@@ -28,6 +28,7 @@ public class FighterJetController : MonoBehaviour
     private AudioSource engineAudioSource;
     private GameObject playerObject;
     private Camera mainCamera;
+    private Transform cameraHolder;
 
     // Vstupy
     private float throttleInput;
@@ -144,6 +145,7 @@ public class FighterJetController : MonoBehaviour
 
         if (mainCamera != null && thirdPersonCamTarget != null)
         {
+            cameraHolder = mainCamera.transform.parent;
             mainCamera.transform.SetParent(thirdPersonCamTarget);
             mainCamera.transform.localPosition = Vector3.zero;
             mainCamera.transform.localRotation = Quaternion.identity;
@@ -187,8 +189,8 @@ public class FighterJetController : MonoBehaviour
         // 4. Opětovné namíření kamery na hráče
         if (mainCamera != null)
         {
-            // Držák kamery je rodič kamery na hráči
-            Transform playerCamController = playerObject.GetComponentInChildren<Camera>()?.transform.parent;
+            // Držák kamery je rodič kamery na hráči, zapamatovaný při nástupu
+            Transform playerCamController = cameraHolder;
             if (playerCamController != null)
             {
                 mainCamera.transform.SetParent(playerCamController);
