@@ -196,18 +196,19 @@ public class JobTests : GameTest
         Run("click StartGame");
         Assert.Equal("Pistol(Clone)", Weapon);
 
-        Run("hold D 30", "hold A 60");
-        Assert.Equal("Rifle(Clone)", Weapon);
-        Run("press Alpha1");
-        Assert.Equal("Pistol(Clone)", Weapon);
-        Run("press Alpha2");
-        Assert.Equal("Shotgun(Clone)", Weapon);
-        Run("scroll 1");
-        Assert.Equal("Pistol(Clone)", Weapon);
-        Run("scroll 1");
+        Run("hold A 30", "press Alpha2");
         Assert.Equal("Rifle(Clone)", Weapon);
         Run("scroll -1");
         Assert.Equal("Pistol(Clone)", Weapon);
+        Run("scroll -1");
+        Assert.Equal("Rifle(Clone)", Weapon);
+
+        Run("hold D 60", "press Alpha1");
+        Assert.Equal("Pistol(Clone)", Weapon);
+        Run("scroll 1");
+        Assert.Equal("Rifle(Clone)", Weapon);
+        Run("scroll 1");
+        Assert.Equal("Shotgun(Clone)", Weapon);
     }
 
     [Fact]

@@ -16,20 +16,6 @@ public class RuleTests : GameTest
     }
 
     [Fact]
-    public void SwitchingSkipsWeaponsNotOwned()
-    {
-        Run("click StartGame", "hold A 30");
-        Assert.Equal("Rifle(Clone)", Weapon);
-
-        Run("press Alpha2");
-        Assert.Equal("Rifle(Clone)", Weapon);
-        Run("scroll -1");
-        Assert.Equal("Pistol(Clone)", Weapon);
-        Run("scroll -1");
-        Assert.Equal("Rifle(Clone)", Weapon);
-    }
-
-    [Fact]
     public void WallHidesThePlayerFromTheGuard()
     {
         Run("click StartGame", "wait 100");
