@@ -110,8 +110,8 @@ public class EnemyAI : MonoBehaviour
         bool canSeePlayer = CheckPlayerVisibility(distanceToPlayer);
         bool isAttackingNow = false;
 
-        // Útočí, pokud vidí hráče v útočném dosahu, nebo pokud ho vidí po zásahu
-        if ((canSeePlayer && distanceToPlayer <= attackRadius) || (isAlertedByHit && canSeePlayer))
+        // Útočí, pokud vidí hráče v útočném dosahu, i po zásahu; zdálky ho po zásahu pronásleduje
+        if (canSeePlayer && distanceToPlayer <= attackRadius)
         {
              agent.speed = chaseSpeed;
              AttackPlayer();
@@ -213,9 +213,9 @@ public class EnemyAI : MonoBehaviour
 
     void GoToNextWaypoint()
     {
-        // waypoints must not be null here, since only an empty array is handled; with no waypoints
-        // the enemy just stands still.
-        if (waypoints.Length == 0)
+        // waypoints must not be null here, since only an empty array is handled; with no waypoints,
+        // or only unassigned ones, the enemy just stands still.
+        if (waypoints.Length == 0 || System.Array.TrueForAll(waypoints, waypoint => waypoint == null))
         {
             agent.isStopped = true;
             return;
@@ -230,8 +230,8 @@ public class EnemyAI : MonoBehaviour
         else
         {
             Debug.LogError("Waypoint s indexem " + currentWaypointIndex + " je null!");
-            // Skips a null entry by recursing to the next index; if every entry is null this
-            // recursion never ends.
+            // Skips a null entry by recursing to the next index; at least one entry is assigned, so
+            // the recursion ends.
             GoToNextWaypoint();
         }
     }

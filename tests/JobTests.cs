@@ -214,8 +214,9 @@ public class JobTests : GameTest
     [Fact]
     public void ShotHitsTheEnemyInFront()
     {
-        string output = Run("click StartGame", "press Mouse0");
+        Run("click StartGame");
         float front = Patroller.transform.position.z - 0.5f;
+        string output = Run("press Mouse0");
 
         Assert.Contains("Sound: Pistol shot (Player)", output);
         Assert.Contains("Effect: MuzzleFlash at", output);
@@ -228,7 +229,7 @@ public class JobTests : GameTest
     {
         Run("click StartGame", "press Mouse0");
         Animator animator = Patroller.GetComponent<Animator>();
-        Assert.Equal(true, animator.parameters["IsShooting"]);
+        Assert.Equal(4f, Patroller.GetComponent<NavMeshAgent>().speed);
 
         Run("hold Mouse0 30");
 
@@ -245,8 +246,10 @@ public class JobTests : GameTest
     [Fact]
     public void EnemyPatrolsThenChasesAndShootsThePlayer()
     {
+        Guard.GetComponent<EnemyAI>().waypoints = new Transform[2];
         Run("click StartGame", "wait 150");
         Assert.Equal(25f, Patroller.transform.position.z, 0);
+        Assert.Equal(new Vector3(12f, 1f, 8f), Guard.transform.position);
         Run("wait 70");
         Assert.Equal(25f, Patroller.transform.position.z, 0);
         Run("wait 60");

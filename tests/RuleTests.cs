@@ -28,14 +28,13 @@ public class RuleTests : GameTest
     }
 
     [Fact]
-    public void HitAlertLastsAlertDurationThenPatrolResumes()
+    public void HitFromAfarChasesForAlertDurationThenPatrolResumes()
     {
-        Run("click StartGame", "press Mouse0");
-        Vector3 position = Patroller.transform.position;
-        Run("wait 200");
-        Assert.Equal(position, Patroller.transform.position);
+        Run("click StartGame", "press Mouse0", "hold S LeftShift 100");
+        Assert.True(Patroller.transform.position.z < 23f);
+        Assert.Equal(4f, Patroller.GetComponent<NavMeshAgent>().speed);
 
-        Run("wait 100");
+        Run("wait 200");
         Assert.Equal(2f, Patroller.GetComponent<NavMeshAgent>().speed);
         Assert.Equal(false, Patroller.GetComponent<Animator>().parameters["IsShooting"]);
     }
