@@ -107,6 +107,7 @@ public class UIManager : MonoBehaviour
         if (startScreenPanel != null) startScreenPanel.SetActive(false);
         if (gameplayUIPanel != null) gameplayUIPanel.SetActive(false);
         if (winScreenPanel != null) winScreenPanel.SetActive(false);
+        if (pauseMenuPanel != null) pauseMenuPanel.SetActive(false);
         if (gameOverScreenPanel != null) gameOverScreenPanel.SetActive(true);
 
         DisableGameplay();
@@ -139,6 +140,7 @@ public class UIManager : MonoBehaviour
 
         if (startScreenPanel != null) startScreenPanel.SetActive(true);
         if (gameplayUIPanel != null) gameplayUIPanel.SetActive(false);
+        if (pauseMenuPanel != null) pauseMenuPanel.SetActive(false);
         if (gameOverScreenPanel != null) gameOverScreenPanel.SetActive(false);
         if (winScreenPanel != null) winScreenPanel.SetActive(false);
 
