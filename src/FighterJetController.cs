@@ -180,8 +180,10 @@ public class FighterJetController : MonoBehaviour
         // 2. Nastavení pozice hráče
         playerObject.transform.position = exitPosition;
 
-        // Koriguje rotaci hráče tak, aby byl zarovnán s trupem stíhačky
-        playerObject.transform.rotation = Quaternion.LookRotation(transform.forward, Vector3.up);
+        // Koriguje rotaci hráče tak, aby byl zarovnán s trupem stíhačky, jen ve vodorovné rovině
+        Vector3 exitForward = transform.forward;
+        exitForward.y = 0;
+        playerObject.transform.rotation = Quaternion.LookRotation(exitForward, Vector3.up);
 
         // 3. Aktivace hráče
         playerObject.SetActive(true);
