@@ -192,10 +192,9 @@ public class FighterJetController : MonoBehaviour
         if (mainCamera != null)
         {
             // Držák kamery je rodič kamery na hráči, zapamatovaný při nástupu
-            Transform playerCamController = cameraHolder;
-            if (playerCamController != null)
+            if (cameraHolder != null)
             {
-                mainCamera.transform.SetParent(playerCamController);
+                mainCamera.transform.SetParent(cameraHolder);
                 mainCamera.transform.localPosition = new Vector3(0, 0.6f, 0); // standardní výška kamery
                 mainCamera.transform.localRotation = Quaternion.identity;
             }
