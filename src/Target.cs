@@ -72,7 +72,7 @@ public class Target : MonoBehaviour
     {
         if (currentHealth > 0 && currentHealth <= maxHealth)
         {
-            float healthRatio = (float)currentHealth / maxHealth;
+            float healthRatio = currentHealth / maxHealth;
             // The bar sits 0.2 above the collider's full height, or 1.2 up without a collider.
             Vector3 pos = transform.position + Vector3.up * (GetComponent<Collider>() != null ? GetComponent<Collider>().bounds.extents.y * 2f + 0.2f : 1.2f);
             float barLength = 1.0f;

@@ -311,7 +311,7 @@ public class WeaponController : MonoBehaviour
              if(currentWeaponData.impactEffectPrefab != null)
              {
                  // Vypočítej rotaci efektu, aby byl natočen ve směru normály povrchu
-                 GameObject impactGO = Instantiate(currentWeaponData.impactEffectPrefab, hit.point, Quaternion.LookRotation(hit.normal));
+                 Instantiate(currentWeaponData.impactEffectPrefab, hit.point, Quaternion.LookRotation(hit.normal));
              }
         }
     }
